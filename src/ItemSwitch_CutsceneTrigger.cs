@@ -60,7 +60,7 @@ public class ItemSwitch_CutsceneTrigger : MonoBehaviour
         PauseAgents(true);
 
         // Playerのコンポーネントを止める
-        player.GetComponent<M_Player>().enabled = false;
+        player.GetComponent<PlayerMoveController>().enabled = false;
 
         // リアルタイム基準で待つ（セミをしっかり動かす）
         yield return new WaitForSecondsRealtime(animationDuration);
@@ -73,8 +73,8 @@ public class ItemSwitch_CutsceneTrigger : MonoBehaviour
 
         // 元に戻す
         PauseAgents(false);
-        player.GetComponent<M_Player>().DetachObjectIfAttached();
-        player.GetComponent<M_Player>().enabled = true;
+        player.GetComponent<PlayerMoveController>().DetachObjectIfAttached();
+        player.GetComponent<PlayerMoveController>().enabled = true;
 
 
         Rigidbody rb = player.GetComponent<Rigidbody>();

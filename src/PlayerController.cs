@@ -30,12 +30,18 @@ public class PlayerController : MonoBehaviour
     {
         playerTransform = transform;
         playerSensor = GetComponent<PlayerSensor>();
+        animator = GetComponent<Animator>();
+        characterController = GetComponent<CharacterController>();
     }
 
     // Update is called once per frame
     void Update()
     {
         MovePlayer();
+        if (isPushPressed)
+        {
+            movableObject = playerSensor.MovableObjectCheck(playerTransform, playerMovementWorldSpace);
+        }
         // E works only inside a Hidable trigger, and hides or unhides depending on isHidding.
         if (Keyboard.current.eKey.wasPressedThisFrame && currentLocker != null)
         {

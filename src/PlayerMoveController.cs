@@ -307,6 +307,14 @@ public class PlayerMoveController : MonoBehaviour
     }
 
     /// <summary>
+    /// 掴んでいる物があれば離す
+    /// </summary>
+    public void DetachObjectIfAttached()
+    {
+        OnFireButtonReleased();
+    }
+
+    /// <summary>
     /// ボタンを離したら解除
     /// </summary>
     void OnFireButtonReleased()

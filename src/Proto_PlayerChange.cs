@@ -21,9 +21,7 @@ public class Proto_PlayerChange : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // GetKey repeats every frame while held, so control flips back and forth each frame rather
-        // than once per press.
-        if(Input.GetKey(KeyCode.Space))
+        if(Input.GetKeyDown(KeyCode.Space))
         {
             // The player and buddy objects always swap roles: one gets keyboard control and the
             // other follows.

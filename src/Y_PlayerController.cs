@@ -14,12 +14,15 @@ public class Y_PlayerController : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        
+        animator = GetComponent<Animator>();
+        playerSensor = GetComponent<PlayerSensor>();
+        playerTransform = transform;
     }
 
     // Update is called once per frame
     void Update()
     {
+        push();
         Vector3 playerDeltaMove = animator.deltaPosition;
         
         playerDeltaMove.y = VerticalVelocity * Time.deltaTime;

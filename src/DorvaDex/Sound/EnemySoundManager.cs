@@ -38,6 +38,7 @@ namespace DorvaDex.Sound
             footstepsExPlayer.Set3dListener(footsteps3dListener);
             soundMgr = GameObject.Find("SoundManager");
             acbAseetsMgr = soundMgr.GetComponent<AcbAssetsManager>();
+            StartCoroutine(Footsteps());
         }
 
         private void Update()

@@ -69,6 +69,7 @@ namespace DorvaDex.Sound
             // Started only after the lookups, because the heartbeat reads both the player and
             // enemy positions.
             StartCoroutine(Heartbeat());
+            StartCoroutine(Footsteps());
 
         }
 

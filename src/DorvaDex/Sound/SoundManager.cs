@@ -7,7 +7,7 @@ public class SoundManager : MonoBehaviour
 {
     [SerializeField, Header("0=バイノーラル")]
     int mode;
-    int nowMode;
+    int nowMode = -1;
     public GameObject listenerObj;
     public GameObject cameraObj;
     public GameObject playerHead;
@@ -26,8 +26,8 @@ public class SoundManager : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // nowMode starts at 0, so mode 0 at startup makes no call; the binauralizer is toggled
-        // only on a change. Values other than 0 and 1 are ignored.
+        // nowMode starts at -1, so the first Update applies the mode; after that the binauralizer
+        // is toggled only on a change. Values other than 0 and 1 are ignored.
         if(nowMode!=mode)
         {
             if(mode==0)

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public struct InteractPoint
+{
+    public Transform interactPoint;
+}
