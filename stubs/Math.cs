@@ -124,19 +124,19 @@ namespace UnityEngine
             get
             {
                 double qx = x, qy = y, qz = z, qw = w;
-                double m12 = 2 * (qy * qz - qw * qx);
-                double ex, ey, ez;
-                if (Math.Abs(m12) < 0.9999999)
+                double m12 = 2 * (qy * qz - qw * qx), m10 = 2 * (qx * qy + qw * qz), m11 = 1 - 2 * (qx * qx + qz * qz);
+                double m01 = 2 * (qx * qy - qw * qz), m00 = 1 - 2 * (qy * qy + qz * qz);
+                double cx = Math.Sqrt(m10 * m10 + m11 * m11), ex, ey, ez = 0;
+                if (cx > 1e-6)
                 {
-                    ex = Math.Asin(-m12);
+                    ex = Math.Atan2(-m12, cx);
                     ey = Math.Atan2(2 * (qx * qz + qw * qy), 1 - 2 * (qx * qx + qy * qy));
-                    ez = Math.Atan2(2 * (qx * qy + qw * qz), 1 - 2 * (qx * qx + qz * qz));
+                    ez = Math.Atan2(m10, m11);
                 }
                 else
                 {
                     ex = m12 < 0 ? Math.PI / 2 : -Math.PI / 2;
-                    ey = Math.Atan2(-2 * (qx * qz - qw * qy), 1 - 2 * (qy * qy + qz * qz));
-                    ez = 0;
+                    ey = Math.Atan2(m12 < 0 ? m01 : -m01, m00);
                 }
                 return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
             }
@@ -147,7 +147,7 @@ namespace UnityEngine
         {
             double d = radians * 180.0 / Math.PI % 360.0;
             if (d < 0) d += 360.0;
-            return d >= 359.99995 ? 0f : (float)d;
+            return d >= 359.99995 || d == 0 ? 0f : (float)d;
         }
 
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
