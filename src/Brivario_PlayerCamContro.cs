@@ -30,7 +30,7 @@ public class Brivario_PlayerCamContro : MonoBehaviour
         Vector3 currentRotation = transform.eulerAngles;
         // rotationX holds yaw and rotationY holds pitch, seeded from the current rotation.
         rotationX = currentRotation.y;
-        rotationY = currentRotation.x;
+        rotationY = currentRotation.x > 180f ? currentRotation.x - 360f : currentRotation.x;
     }
 
     void LateUpdate()

@@ -42,6 +42,10 @@ public class PlayerController : MonoBehaviour
         {
             movableObject = playerSensor.MovableObjectCheck(playerTransform, playerMovementWorldSpace);
         }
+        else
+        {
+            movableObject = null;
+        }
         // E works only inside a Hidable trigger, and hides or unhides depending on isHidding.
         if (Keyboard.current.eKey.wasPressedThisFrame && currentLocker != null)
         {
@@ -123,7 +127,7 @@ public class PlayerController : MonoBehaviour
 
             playerDeltaMove.y = 0;
 
-            movableObject.transform.Translate(playerDeltaMove);
+            movableObject.transform.Translate(playerDeltaMove, Space.World);
         }
     }
 

@@ -31,7 +31,7 @@ public class Y_PlayerController : MonoBehaviour
         {
             // Only horizontal motion reaches the object, so it keeps its height.
             playerDeltaMove.y = 0;
-            movableObject.transform.Translate(playerDeltaMove);
+            movableObject.transform.Translate(playerDeltaMove, Space.World);
         }
     }
     public void GetPushInput(InputAction.CallbackContext ctx)
@@ -41,7 +41,7 @@ public class Y_PlayerController : MonoBehaviour
 
     private void push()
     {
-        // Searches only while push is held; releasing keeps the last object.
+        // Searches only while push is held; releasing lets go of the object.
         if (isPushPressed)
         {
             // A null result clears movableObject, which stops Update moving anything.
@@ -49,6 +49,10 @@ public class Y_PlayerController : MonoBehaviour
             if (movableObject) {
                 movableObject.GetInteractPoint(playerTransform);
             }
+        }
+        else
+        {
+            movableObject = null;
         }
     }
 }

@@ -226,7 +226,10 @@ namespace UnityEngine
             if (d != Vector3.zero) rotation = Quaternion.LookRotation(d);
         }
         public void Translate(Vector3 translation) => position += TransformDirection(translation);
+        public void Translate(Vector3 translation, Space relativeTo) => position += relativeTo == Space.World ? translation : TransformDirection(translation);
     }
+
+    public enum Space { World, Self }
 
     public class RectTransform : Transform
     {
