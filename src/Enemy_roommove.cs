@@ -312,10 +312,11 @@ public class Enemy_roommove : MonoBehaviour
 
     public void RelocateAndRestart(Vector3 newPosition)
     {
-        // Stops a running fade-out so the relocated ghost is not destroyed. The agent is not
-        // warped here, and lights keep their stored colours.
+        // Stops a running fade-out so the relocated ghost is not destroyed, and drops the old
+        // path; lights keep their stored colours.
         StopAllCoroutines(); // 今のFadeAndDestroyを中断
         transform.position = newPosition;
+        agent.ResetPath();
         stateTimer = 0f;
         hasBecomeVisible = false;
         currentState = AIState.InvisibleSpawn;

@@ -114,7 +114,7 @@ public class TracingEnemyAI : MonoBehaviour
             Vector3 dirToPlayer = (player.position - transform.position).normalized;
             if (Vector3.Angle(transform.forward, dirToPlayer) < viewAngle / 2)
             {
-                if (!Physics.Raycast(transform.position, dirToPlayer, out RaycastHit hit, viewRadius, obstacleMask))
+                if (!Physics.Raycast(transform.position, dirToPlayer, out RaycastHit hit, Vector3.Distance(transform.position, player.position), obstacleMask))
                 {
                     StartChasing();
                 }
@@ -123,8 +123,7 @@ public class TracingEnemyAI : MonoBehaviour
     }
 
     /// <summary>
-    /// Same cone test, but the ray stops at the player and points exactly on the edges still count
-    /// as seen.
+    /// Same cone test, but points exactly on the edges still count as seen.
     /// </summary>
     bool IsPlayerInSight()
     {

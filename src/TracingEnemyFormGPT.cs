@@ -163,7 +163,7 @@ public class TracingEnemyFormGPT : MonoBehaviour
             Vector3 dirToPlayer = (player.position - transform.position).normalized;
             if (Vector3.Angle(transform.forward, dirToPlayer) < viewAngle / 2)
             {
-                if (!Physics.Raycast(transform.position, dirToPlayer, out RaycastHit hit, viewRadius, obstacleMask))
+                if (!Physics.Raycast(transform.position, dirToPlayer, out RaycastHit hit, Vector3.Distance(transform.position, player.position), obstacleMask))
                 {
                     // SearchLastPosition returns to this state later.
                     lastState = currentState;

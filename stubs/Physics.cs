@@ -193,12 +193,13 @@ namespace UnityEngine.AI
             hasTarget = true;
             return true;
         }
+        public void ResetPath() => hasTarget = false;
 
         internal void Step(float dt)
         {
             if (!enabled || isStopped || !hasTarget) return;
             Vector3 way = target - transform.position;
-            if (way.magnitude <= stoppingDistance || way.magnitude < 1e-4f) return;
+            if (way.magnitude <= stoppingDistance) return;
             transform.position = Vector3.MoveTowards(transform.position, target, speed * dt);
             Vector3 flat = new Vector3(way.x, 0, way.z);
             if (flat.sqrMagnitude > 1e-8f) transform.rotation = Quaternion.LookRotation(flat);
