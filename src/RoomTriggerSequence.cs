@@ -125,6 +125,9 @@ public class RoomTriggerSequence : MonoBehaviour
             Rigidbody rb = enemy.GetComponent<Rigidbody>();
             if (rb != null)
                 rb.isKinematic = freeze;
+            NavMeshAgent agent = enemy.GetComponent<NavMeshAgent>();
+            if (agent != null)
+                agent.isStopped = freeze;
         }
     }
 }
