@@ -95,7 +95,7 @@ static class Program
         GameObject pot = Make("Pot", Vector3.zero);
         var potTrigger = pot.AddComponent<BoxCollider>();
         potTrigger.isTrigger = true;
-        potTrigger.size = new Vector3(6, 2, 6);
+        potTrigger.size = new Vector3(12, 2, 12);
         pot.AddComponent<MeshRenderer>();
         var tubobreak = pot.AddComponent<M_tubobreak>();
         tubobreak.tama = Make("tama", new Vector3(0, -10, 0));

@@ -213,8 +213,7 @@ namespace UnityEngine
             object[] args = m.GetParameters().Length == 1 ? new[] { arg } : null;
             try
             {
-                object result = m.Invoke(target, args);
-                if (result is System.Collections.IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
+                m.Invoke(target, args);
             }
             catch (TargetInvocationException e) { Fail(e.InnerException); }
         }

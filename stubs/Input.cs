@@ -41,7 +41,6 @@ namespace UnityEngine
         }
 
         internal static bool IsDown(KeyCode key) => down.Contains(key);
-        internal static bool IsUp(KeyCode key) => up.Contains(key);
 
         static KeyCode Parse(string name) =>
             Enum.TryParse(name.Replace(" ", ""), true, out KeyCode key) ? key : throw new ArgumentException("Input Key named: " + name + " is unknown");
@@ -81,7 +80,6 @@ namespace UnityEngine.InputSystem
         internal void Latch() { last = now; now = value; }
         public virtual bool isPressed => now >= 0.5f;
         public virtual bool wasPressedThisFrame => isPressed && last < 0.5f;
-        public virtual bool wasReleasedThisFrame => !isPressed && last >= 0.5f;
         internal override object Value => isPressed ? 1f : 0f;
     }
 
@@ -91,13 +89,11 @@ namespace UnityEngine.InputSystem
         internal KeyControl(KeyCode key) { this.key = key; }
         public override bool isPressed => Input.GetKey(key);
         public override bool wasPressedThisFrame => Input.IsDown(key);
-        public override bool wasReleasedThisFrame => Input.IsUp(key);
     }
 
     public class Vector2Control : InputControl
     {
         internal Vector2 value;
-        public Vector2 ReadValue() => value;
         internal override object Value => value;
     }
 
@@ -106,8 +102,6 @@ namespace UnityEngine.InputSystem
         public static Keyboard current { get; } = new Keyboard();
         public KeyControl this[KeyCode key] => new KeyControl(key);
         public KeyControl eKey => this[KeyCode.E];
-        public KeyControl qKey => this[KeyCode.Q];
-        public KeyControl spaceKey => this[KeyCode.Space];
     }
 
     public class Gamepad
@@ -117,11 +111,9 @@ namespace UnityEngine.InputSystem
         public Vector2Control rightStick { get; } = new Vector2Control();
         public ButtonControl buttonEast { get; } = new ButtonControl();
         public ButtonControl buttonNorth { get; } = new ButtonControl();
-        public ButtonControl buttonSouth { get; } = new ButtonControl();
-        public ButtonControl buttonWest { get; } = new ButtonControl();
         internal void Latch()
         {
-            foreach (ButtonControl b in new[] { buttonEast, buttonNorth, buttonSouth, buttonWest }) b.Latch();
+            foreach (ButtonControl b in new[] { buttonEast, buttonNorth }) b.Latch();
         }
     }
 
@@ -138,7 +130,7 @@ namespace UnityEngine.InputSystem
         }
     }
 
-    public enum InputActionType { Value, Button, PassThrough }
+    public enum InputActionType { Value, Button }
 
     public class InputAction
     {
@@ -148,7 +140,6 @@ namespace UnityEngine.InputSystem
         public string name { get; }
         public InputActionType type { get; }
         public bool enabled { get; private set; }
-        public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
 
@@ -236,7 +227,6 @@ namespace UnityEngine.InputSystem
                 bool was = action.state != null && Actuated(action.state), isOn = now != null && Actuated(now);
                 bool changed = !Equals(now, action.state);
                 action.state = now;
-                if (isOn && !was) action.started?.Invoke(new CallbackContext(now, action));
                 if (isOn && (!was || changed && action.type != InputActionType.Button)) action.performed?.Invoke(new CallbackContext(now, action));
                 if (!isOn && was) action.canceled?.Invoke(new CallbackContext(now, action));
             }

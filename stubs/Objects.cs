@@ -126,7 +126,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
@@ -155,9 +155,7 @@ namespace UnityEngine
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
         public Transform parent { get => parentTransform; set => SetParent(value); }
-        public int childCount => children.Count;
-        public Transform GetChild(int i) => children[i];
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
+        public Transform GetChild(int index) => children[index];
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -252,7 +250,6 @@ namespace UnityEngine
                     EngineHost.Send(this, value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled => isEnabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -328,16 +325,12 @@ namespace UnityEngine
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
-        public static float unscaledDeltaTime { get; internal set; }
         public static float time => (float)current;
-        public static float unscaledTime => (float)unscaledCurrent;
-        public static float realtimeSinceStartup => (float)unscaledCurrent;
         public static int frameCount { get; internal set; }
 
         internal static void Begin(float seconds)
         {
             frameCount++;
-            unscaledDeltaTime = seconds;
             unscaledCurrent += seconds;
             frameDelta = seconds * timeScale;
             current += frameDelta;
@@ -361,13 +354,11 @@ namespace UnityEngine
             int i = Array.IndexOf(builtIn, name);
             return i >= 0 ? i : registered.TryGetValue(name, out int l) ? l : -1;
         }
-        public static int GetMask(params string[] names) => names.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
     }
 
     public static class Debug
     {
         public static void Log(object message) => EngineHost.Print(message?.ToString() ?? "Null");
-        public static void LogWarning(object message) => EngineHost.Print("Warning: " + message);
         public static void LogError(object message)
         {
             EngineHost.Errors.Add(message?.ToString());

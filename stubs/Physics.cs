@@ -104,7 +104,6 @@ namespace UnityEngine
         public Collider collider { get; }
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
-        public Rigidbody rigidbody => collider.attachedRigidbody;
     }
 
     public struct RaycastHit
@@ -113,13 +112,11 @@ namespace UnityEngine
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
         public Transform transform => collider?.transform;
-        public Rigidbody rigidbody => collider?.attachedRigidbody;
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
-        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
         internal static Collider[] Active() =>
             EngineHost.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.AllOf<Collider>()).Where(c => c.enabled).ToArray();

@@ -30,14 +30,6 @@ namespace UnityEngine
     {
         readonly Dictionary<string, float> values = new Dictionary<string, float>();
         readonly HashSet<string> keywords = new HashSet<string>();
-        public Material() { }
-        public Material(Material source)
-        {
-            color = source.color;
-            renderQueue = source.renderQueue;
-            values = new Dictionary<string, float>(source.values);
-            keywords = new HashSet<string>(source.keywords);
-        }
         public Color color = new Color(1, 1, 1);
         public int renderQueue = 2000;
         public void SetFloat(string name, float value) => values[name] = value;
@@ -123,7 +115,6 @@ namespace UnityEngine.UI
     {
         public Color color = new Color(1, 1, 1);
         public bool raycastTarget = true;
-        public RectTransform rectTransform => (RectTransform)transform;
     }
 
     public class Image : Graphic

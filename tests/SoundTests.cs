@@ -211,7 +211,7 @@ public class SoundTests : SceneTest
         text.text = "Hello";
         Activate(label);
         Step();
-        var back = (RectTransform)label.transform.Cast<Transform>().First();
+        var back = (RectTransform)label.transform.GetChild(0);
         Image image = back.GetComponent<Image>();
         Assert.Equal("Background", back.name);
         Assert.Equal(new Color(1, 0, 0, .25f), image.color);
