@@ -118,15 +118,13 @@ public class Enemy_roommove : MonoBehaviour
                 break;
 
             case AIState.Disappear:
-                // Disappear is never left, so this starts a new FadeAndDestroy every frame until
-                // Destroy runs; each one restores lights and respawns ghosts.
-                StartCoroutine(FadeAndDestroy());
                 break;
         }
 
         if (stateTimer >= lifetime && currentState != AIState.Disappear)
         {
             SwitchState(AIState.Disappear);
+            StartCoroutine(FadeAndDestroy());
         }
     }
 

@@ -226,7 +226,14 @@ public class EnemyTests : SceneTest, System.IDisposable
         P.position = V(0, 60);
         Step(176);
         Assert.Equal("Patrol", State(r));
-        Step(80);
+        Step(6);
+        Assert.Equal("Disappear", State(r));
+        Step(30);
+        Assert.Equal(0.5f, m.color.a, 1);
+        Step(30);
+        Assert.True(r);
+        Assert.Equal(0f, m.color.a, 3);
+        Step();
         Assert.True(r == null);
     }
 
