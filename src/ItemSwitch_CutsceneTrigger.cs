@@ -1,6 +1,7 @@
 using UnityEngine;
 using Cinemachine;
 using System.Collections;
+using System.Collections.Generic;
 using DorvaDex.Sound;
 
 /// <summary>
@@ -21,6 +22,7 @@ public class ItemSwitch_CutsceneTrigger : MonoBehaviour
     ItemSoundManager itemSoundManager;
 
     private bool hasPlayed = false;
+    private readonly List<MonoBehaviour> pausedScripts = new List<MonoBehaviour>();
 
     void Start()
     {
@@ -101,9 +103,10 @@ public class ItemSwitch_CutsceneTrigger : MonoBehaviour
             // カスタムスクリプトを止める（MonoBehaviour全般）
             foreach (MonoBehaviour script in obj.GetComponents<MonoBehaviour>())
             {
-                // Disables every MonoBehaviour on each object, this one included if listed, and
-                // re-enables all of them afterwards, even ones that were off before.
-                script.enabled = !isPaused;
+                // Disables every MonoBehaviour that is on, this one included if listed, and
+                // re-enables only those afterwards, so ones that were off before stay off.
+                if (isPaused && script.enabled) pausedScripts.Add(script);
+                if (pausedScripts.Contains(script)) script.enabled = !isPaused;
             }
         }
 

@@ -126,8 +126,11 @@ public class M_tubobreak : MonoBehaviour
         Time.timeScale = 0f;
         // timeScale is 0 here, so the Animator must use unscaled time to play at all, and the wait
         // below must be real time.
-        cameraAnimator.updateMode = AnimatorUpdateMode.UnscaledTime;
-        cameraAnimator.SetTrigger("PlayAnimTrigger");
+        if (cameraAnimator != null)
+        {
+            cameraAnimator.updateMode = AnimatorUpdateMode.UnscaledTime;
+            cameraAnimator.SetTrigger("PlayAnimTrigger");
+        }
 
         // 애니메이션 길이만큼 기다림 (Real Time)
         yield return new WaitForSecondsRealtime(animationDuration);

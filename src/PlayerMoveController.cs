@@ -60,6 +60,7 @@ public class PlayerMoveController : MonoBehaviour
     private void OnDisable()
     {
         playerControls.Disable();
+        playerControls.Dispose();
     }
 
 
@@ -83,6 +84,14 @@ public class PlayerMoveController : MonoBehaviour
         if(Input.GetKeyDown(KeyCode.Space))
         {
             MoveForward();
+        }
+
+        //Œ³‚Ì•¨‚ª¶‘¶‚µ‚Ä‚¢‚éëŒÙ­S’DŽž‚ÉˆÚ“®‚¾‚ÆÌ×¹¯Ìß‚ªˆÚ“®‚·‚é
+        if (!oshidasi && objectToAttach != null && Input.GetKeyDown(KeyCode.Z))
+        {
+            objectToAttach.SetParent(transform);
+            Debug.Log("オブジェクトを親にしました");
+            oshidasi = true;
         }
 
         if (oshidasi)
@@ -122,9 +131,6 @@ public class PlayerMoveController : MonoBehaviour
             // units per second, e.g. speed 10 at a 0.02 s step moves 0.2 units.
             moveForward *= speed * Time.deltaTime;
 
-            // The step is applied here and then passed to MovePlayer, which also adds it as a
-            // velocity change and a MovePosition target.
-            gameObject.transform.position += moveForward;
             //À•W‚ðØ‚è‘Ö‚¦
             MovePlayer(moveForward);
 
@@ -187,7 +193,6 @@ public class PlayerMoveController : MonoBehaviour
         // ˆÚ“®ˆ—
 
         // —ÍˆÚ“®ˆ—ƒo[ƒWƒ‡ƒ“B“®ˆê‹“j
-        rB.AddForce(direction * moveSpeed, ForceMode.VelocityChange);
 
         // ˆÚ“®ˆ—ƒo[ƒWƒ‡ƒ“BTrasT‚³‚Ì–â‘è•t‹ß‚©‚ç“®‚«‚ª•s‘R‚Æ‚È‚é
         Vector3 movePosition = transform.position + direction;
@@ -212,8 +217,8 @@ public class PlayerMoveController : MonoBehaviour
     }
 
     /// <summary>
-    /// Any contact with a "Keyitem" sets Tarch and remembers the object, so the Fire1 grab in
-    /// OnFireButtonPressed has a target. The object stays remembered after contact ends.
+    /// Any contact with a "Keyitem" sets Tarch and remembers the object, so the Z grab in Update
+    /// and the Fire1 grab in OnFireButtonPressed have a target until contact ends.
     /// </summary>
     private void OnCollisionStay(Collision collision)
     {
@@ -223,15 +228,14 @@ public class PlayerMoveController : MonoBehaviour
             Tarch = true;
             objectToAttach = collision.transform;
 
-            //Œ³‚Ì•¨‚ª¶‘¶‚µ‚Ä‚¢‚éëŒÙ­S’DŽž‚ÉˆÚ“®‚¾‚ÆÌ×¹¯Ìß‚ªˆÚ“®‚·‚é
-            if (!oshidasi && Input.GetKeyDown(KeyCode.Z))
-            {
-                objectToAttach = collision.transform;
-                objectToAttach.SetParent(transform);
-                Debug.Log("オブジェクトを親にしました");
-                oshidasi = true;
-            }
+        }
+    }
 
+    private void OnCollisionExit(Collision collision)
+    {
+        if (!oshidasi && collision.transform == objectToAttach)
+        {
+            objectToAttach = null;
         }
     }
 

@@ -43,11 +43,12 @@ public class Proto_PlayerMoveCamera : MonoBehaviour
             Pos.y = 0;
             transform.position += Pos;
         }
-        // Each held frame schedules another EndHide, so hiding ends 2 s after the first call, even
-        // while the key is still held.
-        if(Input.GetKey(KeyCode.Space))
+        // Each press restarts the one pending EndHide, so hiding ends 2 s after the last press,
+        // even while the key is still held.
+        if(Input.GetKeyDown(KeyCode.Space))
         {
             IsHide = true;
+            CancelInvoke("EndHide");
             Invoke("EndHide", 2.0f);
         }
 

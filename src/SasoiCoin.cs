@@ -33,6 +33,8 @@ public class SasoiCoin : MonoBehaviour
         if (collision.gameObject.tag != "Player")
         {
             SasoiCoinPosition = this.transform.position;
+            // A new landing restarts the 1 s window instead of letting an earlier one close it.
+            StopAllCoroutines();
             StartCoroutine(LandingBool());
             itemSndMgr.ItemSndCoinFalling();
         }

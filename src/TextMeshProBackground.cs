@@ -23,8 +23,8 @@ public class TextMeshProBackground : MonoBehaviour
 
             
             Background = new GameObject("Background");
-            // Passing false keeps local layout, so the background sits on the label.
-            Background.transform.SetParent(transform, false);
+            // A sibling of the label, not a child: UI children draw over their parent.
+            Background.transform.SetParent(transform.parent, false);
 
             
             var image = Background.AddComponent<Image>();
@@ -34,8 +34,24 @@ public class TextMeshProBackground : MonoBehaviour
 
             
             backgroundRect = Background.GetComponent<RectTransform>();
-            // As first sibling it renders before the label's other children.
-            backgroundRect.SetAsFirstSibling();
+            // Just before the label among its siblings, so it renders first and the text covers it.
+            backgroundRect.SetSiblingIndex(transform.GetSiblingIndex());
+    }
+
+    // As a sibling the background does not follow the label's active state or removal by itself.
+    void OnEnable()
+    {
+        if (Background != null) Background.SetActive(true);
+    }
+
+    void OnDisable()
+    {
+        if (Background != null) Background.SetActive(false);
+    }
+
+    void OnDestroy()
+    {
+        Destroy(Background);
     }
 
     void Update()
@@ -48,9 +64,9 @@ public class TextMeshProBackground : MonoBehaviour
 
             
             backgroundRect.sizeDelta = new Vector2(width, height);
-            // Offsets the centre to balance uneven padding. For example, Top 10 and Bottom 4 move
-            // it up by 3.
-            backgroundRect.anchoredPosition = new Vector2((PaddingRight-PaddingLeft)/2, (PaddingTop-PaddingBottom)/2);
+            // Follows the label, offset to balance uneven padding. For example, Top 10 and Bottom 4
+            // move it up by 3.
+            backgroundRect.localPosition = transform.localPosition + new Vector3((PaddingRight-PaddingLeft)/2, (PaddingTop-PaddingBottom)/2, 0);
             
     }
 }

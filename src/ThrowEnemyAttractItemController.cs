@@ -66,6 +66,11 @@ public class ThrowEnemyAttractItemController : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        atomExPlayer.Dispose();
+    }
+
     public IEnumerator ThrowingCoin(float Power)
     {
         //投げる方向

@@ -173,7 +173,7 @@ public class TracingEnemyAI_M_copy : MonoBehaviour
 
         LookAround();
 
-        // searchTimer is shared with Investigate and reset on every exit.
+        // searchTimer is shared with Investigate and reset on every state switch.
         searchTimer += Time.deltaTime;
         if (searchTimer >= searchDuration)
         {
@@ -242,6 +242,7 @@ public class TracingEnemyAI_M_copy : MonoBehaviour
     void SwitchState(AIState newState)
     {
         currentState = newState;
+        searchTimer = 0f;
 
         // Runs on every call, so each new sound report screams again.
         if (newState == AIState.ChasePlayer || newState == AIState.InvestigateSound)

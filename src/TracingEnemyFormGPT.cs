@@ -45,7 +45,7 @@ public class TracingEnemyFormGPT : MonoBehaviour
     {
         agent = GetComponent<NavMeshAgent>();
         rb = GetComponent<Rigidbody>();
-        // LookAround sways around this yaw from Start, not around the current heading.
+        // LookAround sways around this yaw until the agent has a way to face.
         originalYRotation = transform.eulerAngles.y;
         agent.speed = patrolSpeed;
         SetNextPatrolPoint();
@@ -198,6 +198,10 @@ public class TracingEnemyFormGPT : MonoBehaviour
     {
         // Sways ±45° with sin(2t), one full sweep about every 3.14 s.
         float lookAngle = Mathf.Sin(Time.time * 2f) * 45f;
+        // While still on its way, the sway centres on that way, so the view cone faces the path.
+        Vector3 way = agent.destination - transform.position;
+        way.y = 0f;
+        if (way.magnitude > 0.5f) originalYRotation = Quaternion.LookRotation(way).eulerAngles.y;
         // Pitch and roll are forced to zero.
         transform.rotation = Quaternion.Euler(0, originalYRotation + lookAngle, 0);
     }
@@ -213,6 +217,7 @@ public class TracingEnemyFormGPT : MonoBehaviour
     void SwitchState(AIState newState)
     {
         currentState = newState;
+        searchTimer = 0f;
 
         if (newState == AIState.Patrol || newState == AIState.InvestigateSound)
         {

@@ -23,7 +23,6 @@ public class WireTrap : MonoBehaviour
     private float T;
 
     private Rigidbody targetrb;
-    private EnemyMove Escript;
     float rotationSpeed;
     Vector3 OrigRotation;
 
@@ -53,8 +52,9 @@ public class WireTrap : MonoBehaviour
     private IEnumerator FallDown(GameObject Target)
     {
         Vector3 currentRotation = Target.transform.localEulerAngles;
-        // Stored in a field for the final restore, so a second target overwrites it.
+        // Stored in a field that Stan copies as it starts, for the final restore.
         OrigRotation = Target.transform.localEulerAngles;
+        Vector3 origRotation = OrigRotation;
 
 
         // Tips X toward 90 at 250 degrees per second.
@@ -67,12 +67,13 @@ public class WireTrap : MonoBehaviour
             yield return null;
         }
         // Snaps to exactly 90, keeps the original Y and zeroes Z.
-        Target.transform.localEulerAngles = new Vector3(90f, OrigRotation.y, 0f);
+        Target.transform.localEulerAngles = new Vector3(90f, origRotation.y, 0f);
     }
 
     private IEnumerator Stan(GameObject Target, float time)
     {
-        Escript = Target.GetComponent<EnemyMove>();
+        Vector3 origRotation = OrigRotation;
+        EnemyMove Escript = Target.GetComponent<EnemyMove>();
         // StanBool stays true through the wait and the stand-up.
         Escript.StanBool = true;
         yield return new WaitForSeconds(time);
@@ -89,11 +90,14 @@ public class WireTrap : MonoBehaviour
             Debug.Log(currentRotation);
             yield return null;
         }
-        Target.transform.localEulerAngles = OrigRotation;
+        Target.transform.localEulerAngles = origRotation;
         Escript.StanBool = false;
-        // Runs last so StanBool is cleared first, because destroying the trap stops its
+        // Runs last, and only for the last enemy caught, because destroying the trap stops its
         // coroutines.
-        Destroy(this.gameObject);
+        if (Target == target)
+        {
+            Destroy(this.gameObject);
+        }
     }
 
 }

@@ -38,6 +38,7 @@ public class Y_Player : MonoBehaviour
     private void OnDisable()
     {
         playerControls.Disable();
+        playerControls.Dispose();
     }
 
     void Start()
@@ -130,16 +131,17 @@ public class Y_Player : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        if (other.CompareTag("Keyitem"))
+        if (!oshidasi && other.CompareTag("Keyitem"))
         {
-            // Only the last Keyitem entered is kept; leaving any Keyitem clears it.
+            // Only the last Keyitem entered is kept; leaving any Keyitem clears it. While pushing,
+            // the held object is kept.
             objectToAttach = other.transform;
         }
     }
 
     private void OnTriggerExit(Collider other)
     {
-        if (other.CompareTag("Keyitem"))
+        if (!oshidasi && other.CompareTag("Keyitem"))
         {
             objectToAttach = null;
         }

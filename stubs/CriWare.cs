@@ -71,6 +71,7 @@ namespace CriWare
         {
             foreach (CriAtomExPlayback p in Playbacks.Where(p => p.player == this)) p.IsPlaying = false;
         }
+        public void Dispose() => Stop();
     }
 
     public class CriAtomEx3dSource

@@ -296,7 +296,6 @@ namespace UnityEngine
             {
                 copy.UseRectTransform();
                 ((RectTransform)copy.transform).sizeDelta = rect.sizeDelta;
-                ((RectTransform)copy.transform).anchoredPosition = rect.anchoredPosition;
             }
             copy.transform.CopyLocal(source.transform);
             if (parent != null) copy.transform.SetParent(parent, false);

@@ -202,11 +202,12 @@ namespace UnityEngine
             return t;
         }
 
-        public void SetAsFirstSibling()
+        public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
+        public void SetSiblingIndex(int index)
         {
             if (parentTransform == null) return;
             parentTransform.children.Remove(this);
-            parentTransform.children.Insert(0, this);
+            parentTransform.children.Insert(index, this);
         }
 
         public void Rotate(Vector3 axis, float angle) => localRot = localRot * Quaternion.AngleAxis(angle, axis);
@@ -232,7 +233,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta;
-        public Vector2 anchoredPosition;
     }
 
     public class Behaviour : Component
@@ -266,6 +266,7 @@ namespace UnityEngine
             foreach (Coroutine c in EngineHost.coroutines.Where(c => c.owner == this)) c.done = true;
         }
         public void Invoke(string methodName, float time) => EngineHost.invokes.Add((this, methodName, Time.current + time));
+        public void CancelInvoke(string methodName) => EngineHost.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
     }
 
     public sealed class Coroutine

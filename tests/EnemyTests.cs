@@ -136,12 +136,12 @@ public class EnemyTests : SceneTest, System.IDisposable
         MonoBehaviour ai = Enemy(kind, V(0, 0), V(4, 0), V(-4, 0));
         Step(150);
         Assert.Equal(V(-4, 0), Agent(ai).destination);
-        Vector3 spot = ai.transform.position + V(0, 8);
+        Vector3 spot = ai.transform.position + V(8, 0);
         Call(ai, "TriggerSoundInvestigation", spot);
         Step(30);
         Assert.Equal("InvestigateSound", State(ai));
         Assert.Equal(spot, Agent(ai).destination);
-        P.position = ai.transform.position + V(0, 3);
+        P.position = ai.transform.position + V(3, 0);
         Step(10);
         Assert.Equal("ChasePlayer", State(ai));
         pc.isHidding = true;
@@ -158,10 +158,13 @@ public class EnemyTests : SceneTest, System.IDisposable
     }
 
     [Fact]
-    public void Hunter_LosingSightSearchesTheLastSpotThenReturnsToPatrol()
+    public void Hunter_LosingSightSearchesTheLastSpotForSearchDurationThenResumesTheInvestigation()
     {
         var ai = (TracingEnemyAI_M_copy)Enemy(1, V(0, 0), V(0, 8), V(0, -8));
         ai.chaseTimeout = 1f;
+        Step();
+        Call(ai, "TriggerSoundInvestigation", ai.transform.position);
+        Step(20);
         P.position = V(0, 5);
         Step(10);
         Assert.Equal("ChasePlayer", State(ai));
@@ -172,10 +175,12 @@ public class EnemyTests : SceneTest, System.IDisposable
         Assert.Equal("SearchLostTarget", State(ai));
         Assert.Equal(V(30, 5), Agent(ai).destination);
         P.position = V(0, 60);
-        Step(185);
-        Assert.Equal("Patrol", State(ai));
+        Step(165);
+        Assert.Equal("SearchLostTarget", State(ai));
+        Step(20);
+        Assert.Equal("InvestigateSound", State(ai));
         Assert.Equal(2f, Agent(ai).speed);
-        Assert.Equal(1, Screams());
+        Assert.Equal(3, Screams());
     }
 
     PatrolManager Rooms()
@@ -399,6 +404,17 @@ public class EnemyTests : SceneTest, System.IDisposable
         Assert.Equal(0f, a.transform.eulerAngles.x);
         Assert.True(a.transform.position.z > held.z);
         Assert.True(trap == null);
+        trap = Make("Trap", V(10, 3));
+        Add<BoxCollider>(trap, ("isTrigger", true));
+        Add<WireTrap>(trap, ("T", 1f), ("UseNum", 2));
+        Activate(trap);
+        EnemyMove c = Walker(V(10, 0)), d = Walker(V(10, -1.5f));
+        Step(205);
+        Assert.True(!c.StanBool && d.StanBool && trap != null);
+        Assert.Equal(0f, c.transform.eulerAngles.x);
+        Step(30);
+        Assert.True(!d.StanBool && trap == null);
+        Assert.Equal(0f, d.transform.eulerAngles.x);
     }
 
     [Fact]

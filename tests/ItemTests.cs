@@ -346,6 +346,7 @@ public class ItemTests : SceneTest
     public void Tubobreak_NeedsPlayerInside_BreaksOnce()
     {
         var tubo = PotScene();
+        tubo.cameraAnimator = null;
         Press(KeyCode.C);
         Assert.Equal(1f, Time.timeScale);
         Near(V(0, -10, 0), Pos(tubo.tama));

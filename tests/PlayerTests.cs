@@ -65,11 +65,10 @@ public class PlayerTests : SceneTest
         var lamp = Add<M_intera>(door);
         var pm = Add<PlayerMoveController>(p, ("targetObject", door), ("gameclearText", Add<TextMeshProUGUI>(text)));
         Activate(cam, p, key, goal, door);
-        Press(KeyCode.W, 10);
-        Assert.True(p.transform.position.x > 5 && pm.isMoving);
-        Assert.Equal(0f, p.transform.position.z, 3);
-        Assert.True(pm.Goal && key == null && lamp.Active && text.activeSelf && pm.ClearScene);
-        Vector3 v = rb.velocity;
+        Press(KeyCode.W, 20);
+        Near(new Vector3(4, 0, 0), p.transform.position);
+        Assert.True(pm.Goal && key == null && lamp.Active && text.activeSelf && pm.ClearScene && pm.isMoving);
+        Vector3 v = Vector3.zero;
         Press(KeyCode.B);
         Near(v, rb.velocity);
         Press(KeyCode.Space);
@@ -94,7 +93,7 @@ public class PlayerTests : SceneTest
         Assert.Null(box.transform.parent);
         Step(2, 0.02f);
         EngineHost.Hold(KeyCode.Z);
-        Step(1, 0.02f);
+        Step(1, 0.005f);
         EngineHost.Hold(KeyCode.W, KeyCode.D);
         Step(5, 0.02f);
         Assert.True(box.transform.parent == p.transform && pm.oshidasi && pm.isMoving);
@@ -110,6 +109,11 @@ public class PlayerTests : SceneTest
         Assert.True(box.transform.parent == p.transform && pm.oshidasi);
         Fire1(false);
         Assert.True(box.transform.parent == null && !pm.oshidasi);
+        Step(2, 0.02f);
+        p.transform.position = new Vector3(5, 0, 0);
+        Step(2, 0.02f);
+        Fire1(true);
+        Assert.Null(box.transform.parent);
     }
 
     static GameObject Keyitem()
@@ -135,6 +139,12 @@ public class PlayerTests : SceneTest
         Assert.True(box.transform.parent == p.transform && y.oshidasi && p.transform.rotation == turn);
         Near(new Vector3(0.18f, 0, 0), p.transform.position);
         Near(new Vector3(-0.12f, 0, 0), box.transform.position);
+        GameObject other = Keyitem();
+        other.transform.position = p.transform.position;
+        Activate(other);
+        Step(2, 0.02f);
+        other.transform.position = new Vector3(9, 0, 0);
+        Step(2, 0.02f);
         Fire1(false);
         Assert.True(box.transform.parent == null && !y.oshidasi);
     }

@@ -203,20 +203,20 @@ public class SoundTests : SceneTest
     [Fact]
     public void TextMeshProBackground_TintedBackgroundSizedToTextPlusPadding()
     {
-        GameObject label = Make("Label");
-        Make("SubMesh", parent: label.transform).SetActive(true);
+        GameObject canvas = Make("Canvas"), label = Make("Label", new Vector3(5, 7, 0), parent: canvas.transform);
         Add<TextMeshProBackground>(label, ("PaddingTop", 10f), ("PaddingBottom", 4f), ("PaddingLeft", 6f), ("PaddingRight", 2f),
             ("backgroundColor", new Color(1, 0, 0, .25f)));
         var text = label.GetComponent<TextMeshProUGUI>();
         text.text = "Hello";
-        Activate(label);
+        Activate(label, canvas);
         Step();
-        var back = (RectTransform)label.transform.GetChild(0);
+        var back = (RectTransform)canvas.transform.GetChild(0);
+        Assert.Equal(label.transform, canvas.transform.GetChild(1));
         Image image = back.GetComponent<Image>();
         Assert.Equal("Background", back.name);
         Assert.Equal(new Color(1, 0, 0, .25f), image.color);
         Assert.False(image.raycastTarget);
-        Assert.Equal(new Vector2(-2, 3), back.anchoredPosition);
+        Assert.Equal(new Vector3(3, 10, 0), back.localPosition);
         foreach (string s in new[] { "Hello", "Hello\nwide world" })
         {
             text.text = s;
@@ -224,6 +224,8 @@ public class SoundTests : SceneTest
             Vector2 size = text.textBounds.size;
             Assert.Equal(new Vector2(size.x + 8, size.y + 14), back.sizeDelta);
         }
+        label.SetActive(false);
+        Assert.False(back.gameObject.activeSelf);
     }
 
     [Fact]
