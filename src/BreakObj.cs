@@ -41,7 +41,7 @@ public class BreakObj : MonoBehaviour
             Debug.Log("破壊！");
             // Spawn point is offset from the player. For example, a player at (0,0,5) gives
             // (1.5,1.7,5).
-            GameObject ins = Instantiate(OriginPertner, PertnerVector3 + Player.gameObject.transform.position, Quaternion.identity);
+            GameObject ins = Instantiate(OriginPertner, PertnerVector3 + Player.transform.position, Quaternion.identity);
             // The spawned copy's box becomes a trigger, so it does not push bodies on spawn.
             ins.GetComponent<BoxCollider>().isTrigger = true;
             isBroke = true;

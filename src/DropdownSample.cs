@@ -14,6 +14,6 @@ public class DropdownSample : MonoBehaviour
     {
         // Only the placeholder dropdown is checked; -1 there means nothing was picked and shows
         // the error.
-        text.text = ((dropdownWithPlaceholder.value > -1) ? ("Selected values:\n" + dropdownWithoutPlaceholder.value.ToString() + " - " + dropdownWithPlaceholder.value.ToString()) : "Error: Please make a selection");
+        text.text = dropdownWithPlaceholder.value > -1 ? "Selected values:\n" + dropdownWithoutPlaceholder.value + " - " + dropdownWithPlaceholder.value : "Error: Please make a selection";
     }
 }

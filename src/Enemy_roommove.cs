@@ -219,7 +219,6 @@ public class Enemy_roommove : MonoBehaviour
                 if (distance <= ghostRespawnRange)
                 {
                     ghost.gameObject.SetActive(true);
-                    ghost.transform.position = ghost.transform.position;
                     Debug.Log("ghost_copy_M [" + ghost.name + "] を再出現させました。");
                 }
             }
@@ -282,7 +281,7 @@ public class Enemy_roommove : MonoBehaviour
             // Only the first collider within 1 unit carrying a room tag counts; its tag is the key
             // passed to PatrolManager.
             if (col.gameObject.CompareTag("RoomA") || col.gameObject.CompareTag("RoomB") ||
-                col.gameObject.CompareTag("RoomC") || col.gameObject.CompareTag("RoomC")||
+                col.gameObject.CompareTag("RoomC") ||
                 col.gameObject.CompareTag("RoomD") || col.gameObject.CompareTag("RoomE") ||
                 col.gameObject.CompareTag("RoomF") || col.gameObject.CompareTag("RoomG") ||
                 col.gameObject.CompareTag("RoomH") || col.gameObject.CompareTag("RoomI"))

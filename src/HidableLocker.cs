@@ -34,7 +34,6 @@ public class HidableLocker : MonoBehaviour
         }
 
         //敵の追跡をやめさせ、パトロールに戻す
-        TracingEnemyAI tracker = FindObjectOfType<TracingEnemyAI>();
         // Only the inspector-assigned Tracker is acted on.
         if (Tracker != null)
         {

@@ -111,7 +111,6 @@ namespace DorvaDex.Sound
                     float per_rr = range_rr / 100;
                     float distance_rr = heartRateMaxDist - distance;
                     float per_now_rr = (range_rr - distance_rr) / per_rr;
-                    var floored = Mathf.Floor(per_now_rr);
                     heartRate = minHeartRate + (((maxHeartRate - minHeartRate) * (100 - (int)per_now_rr)) / 100);
                     if (heartRate < minHeartRate)
                     {
@@ -134,7 +133,6 @@ namespace DorvaDex.Sound
                 // 0.2 s. The coroutine waits one third between the two sounds and two thirds after
                 // them, so a pair repeats once per period. heartRate must be above zero.
                 heartbeatInterval = 60 / (float)heartRate * 100 / 3f;
-                var floored2 = Mathf.Floor(heartbeatInterval);
                 heartbeatInterval = heartbeatInterval / 100;
 
                 // Uses the same percentage, turned into 0..1 and inverted. Distance 10 in 5..20
@@ -145,7 +143,6 @@ namespace DorvaDex.Sound
                     float per_vol = range_vol / 100;
                     float distance_vol = heartbeatVolMaxDist - distance;
                     heartbeatVol = (range_vol - distance_vol) / per_vol;
-                    var floored3 = Mathf.Floor(heartbeatVol);
                     heartbeatVol = heartbeatVol / 100;
                     heartbeatVol = 1 - heartbeatVol;
                     if (heartbeatVol < minHeartbeatVol)
