@@ -64,9 +64,9 @@ public class SasoiItem : MonoBehaviour
         // Lift grows with power. Power 9 gives y = 0.27 before the vector is scaled by Power for
         // the impulse.
         throwdir.y = Power * 0.03f;
-        GameObject tamatama = Instantiate(CoinObj, PlayerThrowPosition.position,  Quaternion.identity);
-        tamatama.GetComponent<Rigidbody>().AddForce(throwdir * Power, ForceMode.Impulse);
-        Destroy(tamatama, 30f);
+        GameObject coinInstance = Instantiate(CoinObj, PlayerThrowPosition.position,  Quaternion.identity);
+        coinInstance.GetComponent<Rigidbody>().AddForce(throwdir * Power, ForceMode.Impulse);
+        Destroy(coinInstance, 30f);
         Coin--;
         Debug.Log("投げたよ！powerは" + power.ToString());
         // Blocks charging during the cooldown. Once Coin reaches 0 it stays blocked.

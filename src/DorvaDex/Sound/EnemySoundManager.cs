@@ -15,7 +15,7 @@ namespace DorvaDex.Sound
         CriWare.CriAtomExPlayer exPlayer;
 
         GameObject soundMgr;
-        AcbAssetsManager acbAseetsMgr;
+        AcbAssetsManager acbAssetsMgr;
 
         CriWare.CriAtomEx3dSource footsteps3dSource;
         CriWare.CriAtomEx3dListener footsteps3dListener;
@@ -37,7 +37,7 @@ namespace DorvaDex.Sound
             footstepsExPlayer.Set3dSource(footsteps3dSource);
             footstepsExPlayer.Set3dListener(footsteps3dListener);
             soundMgr = GameObject.Find("SoundManager");
-            acbAseetsMgr = soundMgr.GetComponent<AcbAssetsManager>();
+            acbAssetsMgr = soundMgr.GetComponent<AcbAssetsManager>();
             StartCoroutine(Footsteps());
         }
 
@@ -53,7 +53,7 @@ namespace DorvaDex.Sound
 
         public void SndEnemyFootsteps()
         {
-            SoundClassManager.ExPlayerStart(footstepsExPlayer, acbAseetsMgr.enemyCueReference, 0);
+            SoundClassManager.ExPlayerStart(footstepsExPlayer, acbAssetsMgr.enemyCueReference, 0);
         }
 
         IEnumerator Footsteps()
@@ -70,31 +70,31 @@ namespace DorvaDex.Sound
         {
             // The scream has its own player, so its playback is kept apart from the cues that
             // share exPlayer below.
-            SoundClassManager.ExPlayerStart(screamExPlayer, acbAseetsMgr.enemyCueReference, 20);
+            SoundClassManager.ExPlayerStart(screamExPlayer, acbAssetsMgr.enemyCueReference, 20);
         }
         /// <summary>
         /// These cues all share exPlayer, so stopping that player stops each of them.
         /// </summary>
         public void SndFallIntoTrap()
         {
-            SoundClassManager.ExPlayerStart(exPlayer, acbAseetsMgr.enemyCueReference, 10);
+            SoundClassManager.ExPlayerStart(exPlayer, acbAssetsMgr.enemyCueReference, 10);
         }
         public void SndFallDown()
         {
-            SoundClassManager.ExPlayerStart(exPlayer, acbAseetsMgr.enemyCueReference, 11);
+            SoundClassManager.ExPlayerStart(exPlayer, acbAssetsMgr.enemyCueReference, 11);
         }
         public void SndGrowl()
         {
-            SoundClassManager.ExPlayerStart(exPlayer, acbAseetsMgr.enemyCueReference, 21);
+            SoundClassManager.ExPlayerStart(exPlayer, acbAssetsMgr.enemyCueReference, 21);
         }
 
         public void SndAnger()
         {
-            SoundClassManager.ExPlayerStart(exPlayer, acbAseetsMgr.enemyCueReference, 22);
+            SoundClassManager.ExPlayerStart(exPlayer, acbAssetsMgr.enemyCueReference, 22);
         }
         public void SndCapture()
         {
-            SoundClassManager.ExPlayerStart(exPlayer, acbAseetsMgr.enemyCueReference, 23);
+            SoundClassManager.ExPlayerStart(exPlayer, acbAssetsMgr.enemyCueReference, 23);
         }
 
     }
