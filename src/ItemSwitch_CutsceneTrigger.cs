@@ -45,10 +45,10 @@ public class ItemSwitch_CutsceneTrigger : MonoBehaviour
     IEnumerator PlayCutscene()
     {
         // timeScale 0 also stops scaled coroutine waits, so the wait below has to be real-time.
-        Time.timeScale = 0f; // ✅ ゲーム全体を一時停止
+        Time.timeScale = 0f; // ゲーム全体を一時停止
 
         // Componentを止める代わりにAnimatorの更新モードを制御
-        cameraAnimator.updateMode = AnimatorUpdateMode.UnscaledTime; // ✅ タイムスケールを無視させる
+        cameraAnimator.updateMode = AnimatorUpdateMode.UnscaledTime; // タイムスケールを無視させる
         if (cutsceneCamera != null)
         {
             // 30 must exceed the priorities of the other virtual cameras for the cutscene camera
@@ -86,7 +86,7 @@ public class ItemSwitch_CutsceneTrigger : MonoBehaviour
         }
 
         // The scale is always set back to 1, not to whatever it was before the cutscene.
-        Time.timeScale = 1f; // ✅ ゲーム再開
+        Time.timeScale = 1f; // ゲーム再開
     }
 
 
